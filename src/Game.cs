@@ -67,7 +67,7 @@ public class Game : MonoBehaviour {
 	public int GetPrice (Thing.Type ttype) {
 		int v;
 		if (priceList != null && priceList.TryGetValue (ttype, out v))
-			return Mathf.CeilToInt (v * costMult);
+			return (int)System.Math.Ceiling (v * (decimal)costMult);
 		else
 			return 0;
 	}
