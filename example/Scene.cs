@@ -100,10 +100,15 @@ public static class Scene {
 
 	/// <summary>Holds the mouse button for one frame over a column and row of the view.</summary>
 	public static void Click(int column, int row) {
-		Host.Mouse(true, new Vector3(column + .5f, 29.5f - row, 0));
+		Host.Mouse(true, ScreenPoint(column, row));
 		Host.Frame(Step);
-		Host.Mouse(false, new Vector3(column + .5f, 29.5f - row, 0));
+		Host.Mouse(false, ScreenPoint(column, row));
 		Host.Frame(Step);
+	}
+
+	/// <summary>The centre of a pixel of the view, counted from its top left.</summary>
+	static Vector3 ScreenPoint(int column, int row) {
+		return new Vector3(column + .5f, 29.5f - row, 0);
 	}
 
 	/// <summary>
@@ -123,7 +128,7 @@ public static class Scene {
 		}
 		for (int row = 0; row < 30; row++) {
 			for (int column = 0; column < 40; column++) {
-				view += Pixel(camera.ScreenPointToRay(new Vector3(column + .5f, 29.5f - row, 0)), map.thingMask);
+				view += Pixel(camera.ScreenPointToRay(ScreenPoint(column, row)), map.thingMask);
 			}
 			view += "\n";
 		}
