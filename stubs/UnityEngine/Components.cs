@@ -83,7 +83,7 @@ namespace UnityEngine {
 		public static bool Raycast(Ray ray, out RaycastHit hit, float maxDistance, int layerMask) {
 			hit = default(RaycastHit);
 			var o = ray.origin;
-			foreach (var c in Host.components.OfType<Collider>().Where(c => c && c.gameObject.activeInHierarchy && (layerMask & 1 << c.gameObject.layer) != 0)) {
+			foreach (var c in Host.components.OfType<Collider>().Where(c => Host.Live(c) && (layerMask & 1 << c.gameObject.layer) != 0)) {
 				var p = c.transform.position;
 				float distance = o.y - p.y - .5f;
 				if (Mathf.Abs(o.x - p.x) <= .5f && Mathf.Abs(o.z - p.z) <= .5f && distance >= 0 && distance <= maxDistance) {

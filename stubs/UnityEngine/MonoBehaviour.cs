@@ -134,7 +134,8 @@ namespace UnityEngine {
 			(c as MonoBehaviour)?.Call("Awake");
 		}
 
-		static bool Live(Component c) {
+		/// <summary>Not destroyed, and active in the scene.</summary>
+		internal static bool Live(Component c) {
 			return c && c.gameObject.activeInHierarchy;
 		}
 	}

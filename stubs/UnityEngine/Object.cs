@@ -78,7 +78,7 @@ namespace UnityEngine {
 
 		/// <summary>The first active T in the scene, or null.</summary>
 		public static T FindObjectOfType<T>() where T : Object {
-			return Host.components.Where(c => c && c.gameObject.activeInHierarchy).OfType<T>().FirstOrDefault();
+			return Host.components.Where(Host.Live).OfType<T>().FirstOrDefault();
 		}
 	}
 
