@@ -149,11 +149,11 @@ public class Game : MonoBehaviour {
 					switch (cell.zone) {
 					case 5:
 						map.Clear (cell);
-						// The weights add up to 9.42 out of 50, so most of the time nothing spawns
-						// and the cell stays empty.
+						// The weights add up to 9.42 out of 50 and shrink with each inflation, so
+						// most of the time nothing spawns and the cell stays empty.
 						float r = Random.Range (0f, 50);
 						foreach(var kv in spawnChance) {
-							r -= kv.Value;
+							r -= kv.Value * spawnMult;
 							if (r <= 0) {
 								map.Assign (cell, kv.Key);
 								break;

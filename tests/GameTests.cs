@@ -178,9 +178,11 @@ public class GameTests {
 	public void J7_Inflation_raises_prices_and_labels() {
 		Start();
 		game.inflationSteps = 1;
+		game.inflationSpawn = 0;
 		var wood = Warehouse().First(t => t.type == Wood);
 		Scene.Press(KeyCode.DownArrow);
 		Assert.Equal("Inflation!", game.txtPanel.text);
+		Assert.DoesNotContain(map.matrix.Cast<Cell>(), c => c.zone == 5 && c.cellX < 12 && c.inside != null);
 		Assert.Equal(60, game.GetPrice(Wood));
 		Assert.Equal(240, game.GetPrice(Table));
 		Assert.Equal("$60", wood.currentCell.label.text);
