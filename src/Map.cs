@@ -224,9 +224,8 @@ public class Map : MonoBehaviour {
       // Cells are moved from the far end back toward the pusher, so each target is already vacated
       // before anything is assigned into it.
       var swaps = line.TakeWhile(c => c.inside != null).Reverse();
-      foreach (var oc in swaps) {
-        var cell = oc;
-        var target = GetCell(oc.cellX + dirX, oc.cellZ + dirZ);
+      foreach (var cell in swaps) {
+        var target = GetCell(cell.cellX + dirX, cell.cellZ + dirZ);
         // Assign runs the sell and buy pricing, so pushing a priced thing onto a Sell cell
         // destroys it and adds money instead of placing it.
         Assign(target, cell.inside);
