@@ -136,7 +136,7 @@ public class Game : MonoBehaviour {
 
 	void Randomize () {
 		Cell pc = _player.GetComponent<Thing> ().currentCell;
-		int homes = 0;
+		int warehouseCellsOutside = 0;
 
 		for (int x = 0; x < map.matrix.GetLength (0); x++) {
 			for (int z = 0; z < map.matrix.GetLength (1); z++) {
@@ -162,7 +162,7 @@ public class Game : MonoBehaviour {
 						break;
 					case 2:
 						// warehouse
-						homes++;
+						warehouseCellsOutside++;
 						break;
 					case 1:
 						if (Random.value < 0.1f)
@@ -178,7 +178,7 @@ public class Game : MonoBehaviour {
 
 		// The warehouse is restocked only when none of its cells fell inside the skipped area
 		// around the player.
-		if (homes == _warehouse.Count) {
+		if (warehouseCellsOutside == _warehouse.Count) {
 			ShuffleWarehouse ();
 		}
 	}
