@@ -6,7 +6,7 @@ using Xunit;
 
 public class ExtTests {
 	[Fact]
-	public void J15_ZipT_Generate_and_DefaultGet() {
+	public void ZipT_Generate_and_DefaultGet() {
 		var letters = new[] { "a", "b", "c" };
 		Assert.Equal(new[] { "1a", "2b", "4c" }, Ext.Generate(1, x => x * 2).ZipT(letters).Select(p => p.Key + p.Value));
 		Assert.Equal(new[] { "a1" }, letters.Take(1).ZipT(Ext.Generate(1, x => x + 1)).Select(p => p.Key + p.Value));

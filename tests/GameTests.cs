@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 using static Thing.Type;
 
-/// <summary>The jobs played through the scene as the start builds it, keys pressed frame by frame.</summary>
+/// <summary>What the game does, played through the scene as the start builds it, keys pressed frame by frame.</summary>
 public class GameTests {
 	static Map map { get { return UnityEngine.Object.FindObjectOfType<Map>(); } }
 	static Game game { get { return Game.instance; } }
@@ -46,7 +46,7 @@ public class GameTests {
 	}
 
 	[Fact]
-	public void J1_Start_builds_the_map_goods_and_hud() {
+	public void Start_builds_the_map_goods_and_hud() {
 		Start();
 		var view = Scene.View().Split('\n');
 		Assert.Equal("$ 2500   %9 S0", view[0]);
@@ -63,7 +63,7 @@ public class GameTests {
 	}
 
 	[Fact]
-	public void J2_Walk_push_a_chain_and_a_blocked_push_costs_nothing() {
+	public void Walk_push_a_chain_and_a_blocked_push_costs_nothing() {
 		Start();
 		Scene.Press(KeyCode.UpArrow);
 		Assert.Equal(16, player.currentCell.cellZ);
@@ -76,7 +76,7 @@ public class GameTests {
 	}
 
 	[Fact]
-	public void J2_Holding_repeats_and_the_latest_arrow_wins() {
+	public void Holding_repeats_and_the_latest_arrow_wins() {
 		Start();
 		Host.Key(KeyCode.RightArrow, true);
 		for (int i = 0; i < 4; i++) {
@@ -94,7 +94,7 @@ public class GameTests {
 	}
 
 	[Fact]
-	public void J3_Craft_a_table_at_home() {
+	public void Craft_a_table_at_home() {
 		Start();
 		Scene.Press(KeyCode.RightArrow, KeyCode.RightArrow, KeyCode.RightArrow, KeyCode.RightArrow, KeyCode.RightArrow);
 		Assert.Equal(Table, At(31, 16).type);
@@ -105,7 +105,7 @@ public class GameTests {
 	}
 
 	[Fact]
-	public void J3_Recipes_match_in_any_order_longest_first() {
+	public void Recipes_match_in_any_order_longest_first() {
 		Start();
 		MovePlayer(22, 19);
 		foreach (var (x, type) in new[] { (23, Wood), (24, Wood), (25, Wood), (26, Wood) }.Concat(Enumerable.Range(27, 7).Select(x => (x, Table)))) {
@@ -124,7 +124,7 @@ public class GameTests {
 	}
 
 	[Fact]
-	public void J4_Buy_charges_a_priced_good_and_garbage_crosses_free() {
+	public void Buy_charges_a_priced_good_and_garbage_crosses_free() {
 		Start();
 		MovePlayer(31, 4);
 		Put(31, 5, Garbage);
@@ -141,7 +141,7 @@ public class GameTests {
 	}
 
 	[Fact]
-	public void J5_Sell_pays_a_priced_good_and_garbage_lies_there() {
+	public void Sell_pays_a_priced_good_and_garbage_lies_there() {
 		Start();
 		MovePlayer(4, 26);
 		Put(3, 26, Wood);
@@ -159,7 +159,7 @@ public class GameTests {
 	}
 
 	[Fact]
-	public void J6_Price_labels_follow_the_things_on_ShowPrice_tiles() {
+	public void Price_labels_follow_the_things_on_ShowPrice_tiles() {
 		Start();
 		Assert.False(Label(4, 26).gameObject.activeSelf);
 		MovePlayer(6, 26);
@@ -175,7 +175,7 @@ public class GameTests {
 	}
 
 	[Fact]
-	public void J7_Inflation_raises_prices_and_labels() {
+	public void Inflation_raises_prices_and_labels() {
 		Start();
 		game.inflationSteps = 1;
 		game.inflationSpawn = 0;
@@ -193,7 +193,7 @@ public class GameTests {
 	}
 
 	[Fact]
-	public void J7_Closed_imports_broke_and_rich() {
+	public void Closed_imports_broke_and_rich() {
 		Start();
 		game.closedImportStep = 1;
 		MovePlayer(30, 19);
@@ -211,7 +211,7 @@ public class GameTests {
 	}
 
 	[Fact]
-	public void J8_A_message_shows_for_3_seconds_and_a_new_one_replaces_it() {
+	public void A_message_shows_for_3_seconds_and_a_new_one_replaces_it() {
 		Start();
 		Scene.Press(KeyCode.RightArrow, KeyCode.RightArrow, KeyCode.RightArrow, KeyCode.RightArrow, KeyCode.RightArrow);
 		Assert.True(game.panel.activeSelf);
@@ -227,7 +227,7 @@ public class GameTests {
 	}
 
 	[Fact]
-	public void J9_A_sound_plays_on_the_player_until_its_clip_ends() {
+	public void A_sound_plays_on_the_player_until_its_clip_ends() {
 		Start();
 		Host.Key(KeyCode.DownArrow, true);
 		Host.Frame(Scene.Step);
@@ -237,7 +237,7 @@ public class GameTests {
 	}
 
 	[Fact]
-	public void J10_World_churns_outside_the_window_and_the_warehouse_restocks() {
+	public void World_churns_outside_the_window_and_the_warehouse_restocks() {
 		Start();
 		var goods = Warehouse();
 		Put(12, 12, Wood);
@@ -256,7 +256,7 @@ public class GameTests {
 	}
 
 	[Fact]
-	public void J11_Home_fill_counts_the_share_of_filled_home_cells() {
+	public void Home_fill_counts_the_share_of_filled_home_cells() {
 		Start();
 		Put(28, 19, Wood);
 		Put(29, 19, Wood);
@@ -266,7 +266,7 @@ public class GameTests {
 	}
 
 	[Fact]
-	public void J12_Camera_follows_past_its_dead_zone() {
+	public void Camera_follows_past_its_dead_zone() {
 		Start();
 		var camera = UnityEngine.Object.FindObjectOfType<Camera>().transform;
 		var start = camera.position;
@@ -280,7 +280,7 @@ public class GameTests {
 	}
 
 	[Fact]
-	public void J13_Escape_quits() {
+	public void Escape_quits() {
 		bool quit = false;
 		Action onQuit = () => quit = true;
 		Start();
@@ -291,7 +291,7 @@ public class GameTests {
 	}
 
 	[Fact]
-	public void J14_Map_in_the_editor_builds_resets_and_logs_clicks() {
+	public void Map_in_the_editor_builds_resets_and_logs_clicks() {
 		Game.instance = null;
 		Start(withGame: false);
 		Assert.Null(UnityEngine.Object.FindObjectOfType<Game>());
